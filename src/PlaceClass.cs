@@ -1,0 +1,146 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Threading;
+
+namespace petrinetsimulator
+{
+    /// <summary>
+    /// Button standing for one place. Arc counts live on the transitions, and this class only keeps
+    /// the point where the cursor entered it.
+    /// </summary>
+    public class PlaceClass : Button
+    {
+        private Form1 frm;
+        
+        Point RedPoint = new Point();
+
+
+        bool flag;
+        public PlaceClass(Form1 frm1)
+        {
+            frm = frm1;
+            this.Size = new Size(36, 26);
+        }
+
+        /// <summary>
+        /// Same trail loop as TransactionClass.Draw, which a transition click ends by clearing
+        /// placeDrawFlag. The starting points are overwritten before the first line is drawn.
+        /// </summary>
+        public void Draw()
+        {
+
+
+
+            Graphics g = frm.CreateGraphics();
+            Pen p = new Pen(Color.Blue, 2);
+
+            Point point1, point2;
+
+
+
+
+            point1 = new Point(Cursor.Position.X, Cursor.Position.Y);
+            point2 = new Point(Cursor.Position.X + 2, Cursor.Position.Y + 2);
+
+
+            while (frm.placeDrawFlag)
+            {
+                point1.X = Cursor.Position.X;
+                point1.Y = Cursor.Position.Y - 20;
+
+                Thread.Sleep(1);
+
+                point2.X = Cursor.Position.X;
+                point2.Y = Cursor.Position.Y - 20;
+
+                g.DrawLine(p, point1, point2);
+            }
+        }
+
+        /// <summary>
+        /// If a transition started an arc, this click adds a transition-to-place arc. Otherwise it
+        /// records this place's name and starts an arc from here. Clicks are ignored while a place
+        /// arc is open.
+        /// </summary>
+        protected override void OnClick(EventArgs e)
+        {
+            if (frm.placeDrawFlag == false)
+            {
+                if (frm.transactionDrawFlag)
+                {
+                    // Array[i] modify in another function
+                    frm.transactionDrawFlag = false;
+                    BigRedPoint(RedPoint.X, RedPoint.Y);
+                    frm.PlaceTextName = Text;
+                    OutTransaction(frm.TransactionTextName);
+                }
+                else
+                {
+                    frm.PlaceTextName = Text;
+                    // Array[i] modify in another function
+                    StartingDrawFromPlace();
+                }
+            }
+
+            base.OnClick(e);
+
+        }
+
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            if (flag == false)
+            {
+                flag = true;
+                frm.RedPoint.X = Cursor.Position.X;
+                // The stored point is 20 pixels higher than TransactionClass's, and BigRedPoint
+                // here subtracts 10 instead of 30, so both marks sit 30 pixels above the entry
+                // point.
+                frm.RedPoint.Y = Cursor.Position.Y - 20;
+                RedPoint = frm.RedPoint;
+            }
+            
+            base.OnMouseEnter(e);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            flag = false;
+            base.OnMouseLeave(e);
+        }
+
+        void OutTransaction(string TransactionName)
+        {
+            // The place number comes from this button's text, for example "P2" gives 2.
+            // TransactionName is the key the transition's click stored.
+            int number = int.Parse(Text.Substring(1));
+            frm.InTransaction[TransactionName].O[number]++;
+            frm.TransactionTextName = "";
+            frm.PlaceTextName = "";
+        }
+
+        void StartingDrawFromPlace()
+        {
+            frm.placeDrawFlag = true;
+            Thread thread3 = new Thread(() =>
+                {
+                    Draw();
+                });
+
+            thread3.IsBackground = true;
+            thread3.Start();
+        }
+
+        void BigRedPoint(int x, int y)
+        {
+
+            Graphics t = frm.CreateGraphics();
+
+            Brush b = new SolidBrush(Color.Red);
+
+            t.FillEllipse(b, x - 10, y - 10, 15, 15);
+        }
+
+
+    }
+}
