@@ -107,7 +107,7 @@ namespace petrinetsimulator
             k.Text = "P" + (++numberOfPlace);
 
             Controls.Add(k);
-            k.Location = new Point(Cursor.Position.X, Cursor.Position.Y - 20);
+            k.Location = PointToClient(Cursor.Position);
 
             FlagNewPlace = false;
 
@@ -118,7 +118,7 @@ namespace petrinetsimulator
             G.Text = "T" + (++numberOfTransaction);
 
             Controls.Add(G);
-            G.Location = new Point(Cursor.Position.X, Cursor.Position.Y - 20);
+            G.Location = PointToClient(Cursor.Position);
 
             FlagNewTransaction = false;
             InTransaction.Add(G.Text, G);
@@ -146,8 +146,8 @@ namespace petrinetsimulator
         #region Start The PetriNet
 
         /// <summary>
-        /// Exceptions from parsing, such as a non-numeric marking, end up here and leave no
-        /// message.
+        /// Exceptions from parsing, such as a non-numeric marking, end up here and show the same
+        /// message as a wrong count.
         /// </summary>
         private void btnStart_Click(object sender, EventArgs e)
         {
@@ -167,6 +167,7 @@ namespace petrinetsimulator
             }
             catch (Exception)
             {
+                MessageBox.Show("Wrong Initialize");
             }
 
             
@@ -223,7 +224,8 @@ namespace petrinetsimulator
 
         /// <summary>
         /// Invoke runs PetriTree on the UI thread, so this thread only waits. Exceptions raised by
-        /// the simulation come back here and are swallowed.
+        /// the simulation, such as an empty level or an unknown transition, come back here and
+        /// show "Wrong Initialize".
         /// </summary>
         void RunInThread()
         {
@@ -241,6 +243,7 @@ namespace petrinetsimulator
             }
             catch (Exception)
             {
+                MessageBox.Show("Wrong Initialize");
             }
         }
         #endregion Using New Thread
@@ -323,7 +326,8 @@ namespace petrinetsimulator
                 for (int i = 1; i <= numberOfTransaction; ++i)
                 {
 
-                    // flag turns true when any place goes negative, meaning T was not enabled.
+                    // flag turns true when any place holds fewer tokens than T takes from it,
+                    // meaning T was not enabled.
                     // That child is still drawn but never expanded or listed.
                     miu2 = CalculateMiuI(out T, i, miu, ref flag);
 
@@ -370,7 +374,8 @@ namespace petrinetsimulator
 
         /// <summary>
         /// Each place gets old + O - I. For example, 2 tokens with I=1 and O=0 gives 1. A new array
-        /// is returned, so the input marking is left unchanged. flag is only ever set to true here.
+        /// is returned, so the input marking is left unchanged. flag is only ever set to true here,
+        /// when a place holds fewer tokens than I, even if O gives them back.
         /// </summary>
         int[] CalculateMiuI(out TransactionClass T, int Number, int[] MiuIminus1, ref bool flag)
         {
@@ -384,7 +389,7 @@ namespace petrinetsimulator
 
                 miu2[i] = MiuIminus1[i] + (T.O[i] - T.I[i]);
 
-                if (miu2[i] < 0 && flag == false)
+                if (MiuIminus1[i] < T.I[i] && flag == false)
                 {
                     flag = true;
                 }
@@ -440,6 +445,8 @@ namespace petrinetsimulator
             Pen p = new Pen(Color.Red, 5);
 
             g.DrawLine(p, x, y, x + CarryX, y + 50);
+            p.Dispose();
+            g.Dispose();
 
         }
         #endregion Simulate PetriNet With Method1
@@ -471,8 +478,8 @@ namespace petrinetsimulator
 
         /// <summary>
         /// Fires the listed transitions in order, starting from Miu0, with each marking drawn 30
-        /// pixels below the previous one. The first firing that makes a count negative is drawn and
-        /// then reported as dead.
+        /// pixels below the previous one. The first firing of a transition that is not enabled is
+        /// drawn and then reported as dead.
         /// </summary>
         void Method2OfPetriNetSimulation(int[] miu, int x, int y, int mio)
         {

@@ -46,16 +46,16 @@ namespace petrinetsimulator
 
             while (frm.placeDrawFlag)
             {
-                point1.X = Cursor.Position.X;
-                point1.Y = Cursor.Position.Y - 20;
+                point1 = frm.PointToClient(Cursor.Position);
 
                 Thread.Sleep(1);
 
-                point2.X = Cursor.Position.X;
-                point2.Y = Cursor.Position.Y - 20;
+                point2 = frm.PointToClient(Cursor.Position);
 
                 g.DrawLine(p, point1, point2);
             }
+            p.Dispose();
+            g.Dispose();
         }
 
         /// <summary>
@@ -92,11 +92,7 @@ namespace petrinetsimulator
             if (flag == false)
             {
                 flag = true;
-                frm.RedPoint.X = Cursor.Position.X;
-                // The stored point is 20 pixels higher than TransactionClass's, and BigRedPoint
-                // here subtracts 10 instead of 30, so both marks sit 30 pixels above the entry
-                // point.
-                frm.RedPoint.Y = Cursor.Position.Y - 20;
+                frm.RedPoint = frm.PointToClient(Cursor.Position);
                 RedPoint = frm.RedPoint;
             }
             
@@ -139,6 +135,8 @@ namespace petrinetsimulator
             Brush b = new SolidBrush(Color.Red);
 
             t.FillEllipse(b, x - 10, y - 10, 15, 15);
+            b.Dispose();
+            t.Dispose();
         }
 
 

@@ -50,16 +50,16 @@ namespace petrinetsimulator
 
 
 
-                point1.X = Cursor.Position.X;
-                point1.Y = Cursor.Position.Y - 20;
+                point1 = frm.PointToClient(Cursor.Position);
 
                 Thread.Sleep(1);
 
-                point2.X = Cursor.Position.X;
-                point2.Y = Cursor.Position.Y - 20;
+                point2 = frm.PointToClient(Cursor.Position);
 
                 g.DrawLine(p, point1, point2);
             }
+            p.Dispose();
+            g.Dispose();
         }
 
         /// <summary>
@@ -96,8 +96,7 @@ namespace petrinetsimulator
             if (flag == false)
             {
                 flag = true;
-                frm.RedPoint.X = Cursor.Position.X;
-                frm.RedPoint.Y = Cursor.Position.Y;
+                frm.RedPoint = frm.PointToClient(Cursor.Position);
                 RedPoint = frm.RedPoint;
             }
             
@@ -138,7 +137,7 @@ namespace petrinetsimulator
 
 
         /// <summary>
-        /// The offsets -10 and -30 put the mark near the cursor point captured on mouse enter.
+        /// The offsets -10 and -10 put the mark near the cursor point captured on mouse enter.
         /// </summary>
         void BigRedPoint(int x, int y)
         {
@@ -147,7 +146,9 @@ namespace petrinetsimulator
 
             Brush brush = new SolidBrush(Color.Red);
 
-            g.FillEllipse(brush, x - 10, y - 30, 15, 15);
+            g.FillEllipse(brush, x - 10, y - 10, 15, 15);
+            brush.Dispose();
+            g.Dispose();
         }
 
 

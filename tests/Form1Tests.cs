@@ -184,7 +184,7 @@ namespace PetriNetSimulator.Tests
 
             TransactionClass t1 = form.InTransaction["T1"];
             Assert.Same(t1, Item("T1"));
-            Assert.Equal(new Point(Cursor.Position.X, Cursor.Position.Y - 20), t1.Location);
+            Assert.Equal(form.PointToClient(Cursor.Position), t1.Location);
             Assert.IsType<PlaceClass>(Item("P1"));
         }
 
@@ -305,7 +305,7 @@ namespace PetriNetSimulator.Tests
         }
 
         [Fact]
-        public void Method2StopsAtTheFirstNegativeMarkingAndSaysTheNetIsDead()
+        public void Method2StopsAtTheFirstFiringThatIsNotEnabledAndSaysTheNetIsDead()
         {
             DrawNet();
             Type("txtbxInputMiu", "1,0");
@@ -316,6 +316,14 @@ namespace PetriNetSimulator.Tests
 
             Assert.Equal(new[] { "mio0:1,0,", "mio0:0,1,", "mio0:-1,2," }, Markings().Select(b => b.Text));
             Assert.Equal(new[] { Dead }, Messages());
+
+            // T2 takes a token from P2 and gives it back, so it can't fire while P2 is empty.
+            Add("Transaction");
+            Arc("P2", "T2");
+            Arc("T2", "P2");
+            Type("txtbxSerialTransaction", "t2");
+            Start();
+            Assert.Equal(new[] { Dead, Dead }, Messages());
         }
 
         [Fact]
