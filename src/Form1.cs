@@ -101,27 +101,27 @@ namespace petrinetsimulator
 
         void CreateNewPlace()
         {
-            PlaceClass k = new PlaceClass(this);
+            PlaceClass place = new PlaceClass(this);
             // The number after the letter is the array index that I, O and Miu0 use for this
             // place.
-            k.Text = "P" + (++numberOfPlace);
+            place.Text = "P" + (++numberOfPlace);
 
-            Controls.Add(k);
-            k.Location = PointToClient(Cursor.Position);
+            Controls.Add(place);
+            place.Location = PointToClient(Cursor.Position);
 
             FlagNewPlace = false;
 
         }
         void CreateNewTransaction()
         {
-            TransactionClass G = new TransactionClass(this);
-            G.Text = "T" + (++numberOfTransaction);
+            TransactionClass transaction = new TransactionClass(this);
+            transaction.Text = "T" + (++numberOfTransaction);
 
-            Controls.Add(G);
-            G.Location = PointToClient(Cursor.Position);
+            Controls.Add(transaction);
+            transaction.Location = PointToClient(Cursor.Position);
 
             FlagNewTransaction = false;
-            InTransaction.Add(G.Text, G);
+            InTransaction.Add(transaction.Text, transaction);
         }
 
         private void Form1_Click(object sender, EventArgs e)
@@ -182,7 +182,7 @@ namespace petrinetsimulator
         /// </summary>
         bool InitializeMiu0()
         {
-            int LostAndFind = 0;
+            int placeNumber = 0;
 
             string str = txtbxInputMiu.Text;
 
@@ -194,9 +194,9 @@ namespace petrinetsimulator
 
             foreach (string t in txtbxInputMiu.Text.Split(','))
             {
-                LostAndFind++;
-                Miu0[LostAndFind] = int.Parse(t);
-                if(Miu0[LostAndFind] < 0)
+                placeNumber++;
+                Miu0[placeNumber] = int.Parse(t);
+                if(Miu0[placeNumber] < 0)
                 {
                     return false;
                 }
@@ -276,46 +276,46 @@ namespace petrinetsimulator
 
         #region Simulate PetriNet With Method1
 
-        int bWitdh = 112;
+        int bWidth = 112;
         int bheight = 23;
 
-        int M;
-        int L; 
+        int stepX;
+        int leftBranches; 
 
         int Level;
-        int UseFullLevel;
+        int LevelForCheck;
 
 
         /// <summary>
-        /// With bWitdh 112 and 4 transitions, M = 28 and L = 2, so T1 and T2 branch left and T3 and
-        /// T4 branch right. With no transitions, the division throws and the run ends in
-        /// RunInThread's catch.
+        /// With bWidth 112 and 4 transitions, stepX = 28 and leftBranches = 2, so T1 and T2 branch
+        /// left and T3 and T4 branch right. With no transitions, the division throws and the run ends
+        /// in RunInThread's catch.
         /// </summary>
         void PetriTreeInitialize(int[] miu, int x, int y)
         {
-            UseFullLevel = int.Parse(txtbxLevel.Text);
+            LevelForCheck = int.Parse(txtbxLevel.Text);
 
-            M = bWitdh / numberOfTransaction;
-            L = numberOfTransaction / 2;
+            stepX = bWidth / numberOfTransaction;
+            leftBranches = numberOfTransaction / 2;
 
-            func(false, Miu0, x, y + bheight, 0, "");
+            DrawTreeNode(false, Miu0, x, y + bheight, 0, "");
 
         }
 
         /// <summary>
         /// Depth-first reachability tree. Level is the current depth and is restored before
         /// returning. A node is expanded only when its marking came from a legal firing and the
-        /// depth allows it. Legal nodes deeper than UseFullLevel are listed with their firing path
-        /// TDady.
+        /// depth allows it. Legal nodes deeper than LevelForCheck are listed with their firing path
+        /// transactionPath.
         /// </summary>
-        void func(bool flag, int[] miu, int x, int y, int mio, string TDady)
+        void DrawTreeNode(bool flag, int[] miu, int x, int y, int mio, string transactionPath)
         {
             Button B = DrawMiu(miu, x + 10, y, mio);
 
             Level++;
 
 
-            if (flag == false && Level <= UseFullLevel)
+            if (flag == false && Level <= LevelForCheck)
             {
 
                 TransactionClass T;
@@ -334,25 +334,25 @@ namespace petrinetsimulator
 
                     DrawLines(i, x, y + bheight, T);
 
-                    if (i > L)
+                    if (i > leftBranches)
                     {
-                        func(flag, miu2, x + 100, y + 73, mio + 1, TDady + "->" + T.Text);
+                        DrawTreeNode(flag, miu2, x + 100, y + 73, mio + 1, transactionPath + "->" + T.Text);
                     }
 
                     else
                     {
-                        func(flag, miu2, x - 100, y + 73, mio + 1, TDady + "->" + T.Text);
+                        DrawTreeNode(flag, miu2, x - 100, y + 73, mio + 1, transactionPath + "->" + T.Text);
                     }
 
-                    // flag is reset so one disabled transition does not block its siblings. With M
-                    // = 28, later children start 28, 84 and 168 pixels to the right of the first.
+                    // flag is reset so one disabled transition does not block its siblings. With
+                    // stepX = 28, later children start 28, 84 and 168 pixels right of the first.
                     flag = false;
-                    x += (i * M);
+                    x += (i * stepX);
 
                 }
             }
 
-            if (Level > UseFullLevel && !flag)
+            if (Level > LevelForCheck && !flag)
             {
 
 
@@ -361,7 +361,7 @@ namespace petrinetsimulator
                 // Keeps the text from the colon on, so "mio2:1,0,3," becomes ":1,0,3,".
                 string SubMiu = B.Text.Substring(B.Text.IndexOf(':'));
 
-                SubMiu = "mio" + countOfmiu + "::tavali:" + TDady+ ",Level:" + mio + "::Miu(Tokens):" + SubMiu;
+                SubMiu = "mio" + countOfmiu + "::tavali:" + transactionPath+ ",Level:" + mio + "::Miu(Tokens):" + SubMiu;
                 listBox1.Items.Add(SubMiu);
 
                 ++countOfmiu;
@@ -401,7 +401,7 @@ namespace petrinetsimulator
         {
             Button b = new Button();
             b.Location = new Point(x, y);
-            b.Size = new Size(bWitdh, bheight);
+            b.Size = new Size(bWidth, bheight);
 
             Controls.Add(b);
 
@@ -419,7 +419,7 @@ namespace petrinetsimulator
         /// </summary>
         void DrawLines(int number, int x, int y, TransactionClass T)
         {
-            if (number > L)
+            if (number > leftBranches)
             {
                 DrawLine(x, y, T.Text, 100);
             }
@@ -488,15 +488,15 @@ namespace petrinetsimulator
             bool flag = false;
             int[] miu2 = miu;
             int numberOfTrans = 0;
-            string[] tt;
+            string[] serial;
 
             // The counter is incremented after use, so the transition line is drawn from the row
             // of the marking just shown.
             DrawMiu(miu2, x, y + (numberOfTrans++) * 30, mio);
 
-            tt = txtbxSerialTransaction.Text.Split(',');
+            serial = txtbxSerialTransaction.Text.Split(',');
 
-            foreach(string t in tt)
+            foreach(string t in serial)
             {
                 
 
