@@ -20,7 +20,7 @@ namespace petrinetsimulator
         /// Keyed by "T1", "T2" and so on. CalculateMiuI rebuilds the key as "T" plus a number, so
         /// transitions must stay numbered without gaps from 1.
         /// </summary>
-        public Dictionary<string, TransactionClass> InTransaction = new Dictionary<string, TransactionClass>();
+        public Dictionary<string, TransactionClass> Transactions = new Dictionary<string, TransactionClass>();
         /// <summary>
         /// Miu0[i] is the initial token count of place Pi. Index 0 is unused.
         /// </summary>
@@ -121,7 +121,7 @@ namespace petrinetsimulator
             transaction.Location = PointToClient(Cursor.Position);
 
             FlagNewTransaction = false;
-            InTransaction.Add(transaction.Text, transaction);
+            Transactions.Add(transaction.Text, transaction);
         }
 
         private void Form1_Click(object sender, EventArgs e)
@@ -380,7 +380,7 @@ namespace petrinetsimulator
         int[] CalculateMiuI(out TransactionClass T, int Number, int[] MiuIminus1, ref bool flag)
         {
 
-            T = InTransaction["T" + Number.ToString()];
+            T = Transactions["T" + Number.ToString()];
 
             int[] miu2 = new int[15];
 

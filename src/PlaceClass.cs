@@ -110,7 +110,7 @@ namespace petrinetsimulator
             // The place number comes from this button's text, for example "P2" gives 2.
             // TransactionName is the key the transition's click stored.
             int number = int.Parse(Text.Substring(1));
-            frm.InTransaction[TransactionName].O[number]++;
+            frm.Transactions[TransactionName].O[number]++;
             frm.TransactionTextName = "";
             frm.PlaceTextName = "";
         }

@@ -182,7 +182,7 @@ namespace PetriNetSimulator.Tests
             Add("Transaction");
             Add("Place");
 
-            TransactionClass t1 = form.InTransaction["T1"];
+            TransactionClass t1 = form.Transactions["T1"];
             Assert.Same(t1, Item("T1"));
             Assert.Equal(form.PointToClient(Cursor.Position), t1.Location);
             Assert.IsType<PlaceClass>(Item("P1"));
@@ -193,19 +193,19 @@ namespace PetriNetSimulator.Tests
         {
             Click("Transaction");
             Add("Place");
-            Assert.Empty(form.InTransaction);
+            Assert.Empty(form.Transactions);
             Assert.Single(form.Controls.OfType<PlaceClass>());
 
             Click("Place");
             Add("Transaction");
             ClickForm();
-            Assert.Single(form.InTransaction);
+            Assert.Single(form.Transactions);
             Assert.Single(form.Controls.OfType<PlaceClass>());
 
             Click("Transaction");
             Click("Transaction");
             ClickForm();
-            Assert.Single(form.InTransaction);
+            Assert.Single(form.Transactions);
         }
 
         [Fact]
@@ -213,7 +213,7 @@ namespace PetriNetSimulator.Tests
         {
             DrawNet();
 
-            TransactionClass t1 = form.InTransaction["T1"];
+            TransactionClass t1 = form.Transactions["T1"];
             Assert.Equal(new[] { 0, 1, 0 }, t1.I.Take(3));
             Assert.Equal(new[] { 0, 0, 1 }, t1.O.Take(3));
             Assert.False(form.placeDrawFlag || form.transactionDrawFlag);
