@@ -184,9 +184,7 @@ namespace petrinetsimulator
         {
             int placeNumber = 0;
 
-            string str = txtbxInputMiu.Text;
-
-            if(str.Split(',').Length != numberOfPlace)
+            if(txtbxInputMiu.Text.Split(',').Length != numberOfPlace)
             {
                 return false;
             }
@@ -231,10 +229,7 @@ namespace petrinetsimulator
         {
             try
             {
-                MyDelegate C = new MyDelegate(PetriTree);
-
-                
-                Invoke(C);
+                Invoke(new MyDelegate(PetriTree));
                 
 
 
@@ -321,7 +316,7 @@ namespace petrinetsimulator
                 TransactionClass T;
 
 
-                int[] miu2 = new int[15];
+                int[] miu2;
 
                 for (int i = 1; i <= numberOfTransaction; ++i)
                 {

@@ -25,7 +25,7 @@ namespace petrinetsimulator
 
         /// <summary>
         /// Same trail loop as TransactionClass.Draw, which a transition click ends by clearing
-        /// placeDrawFlag. The starting points are overwritten before the first line is drawn.
+        /// placeDrawFlag.
         /// </summary>
         public void Draw()
         {
@@ -36,13 +36,6 @@ namespace petrinetsimulator
             Pen p = new Pen(Color.Blue, 2);
 
             Point point1, point2;
-
-
-
-
-            point1 = new Point(Cursor.Position.X, Cursor.Position.Y);
-            point2 = new Point(Cursor.Position.X + 2, Cursor.Position.Y + 2);
-
 
             while (frm.placeDrawFlag)
             {
@@ -118,25 +111,25 @@ namespace petrinetsimulator
         void StartingDrawFromPlace()
         {
             frm.placeDrawFlag = true;
-            Thread thread3 = new Thread(() =>
+            Thread thread = new Thread(() =>
                 {
                     Draw();
                 });
 
-            thread3.IsBackground = true;
-            thread3.Start();
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         void BigRedPoint(int x, int y)
         {
 
-            Graphics t = frm.CreateGraphics();
+            Graphics g = frm.CreateGraphics();
 
             Brush b = new SolidBrush(Color.Red);
 
-            t.FillEllipse(b, x - 10, y - 10, 15, 15);
+            g.FillEllipse(b, x - 10, y - 10, 15, 15);
             b.Dispose();
-            t.Dispose();
+            g.Dispose();
         }
 
 

@@ -41,10 +41,6 @@ namespace petrinetsimulator
 
             Point point1,point2;
 
-            point1 = new Point(Cursor.Position.X, Cursor.Position.Y - 20);
-            point2 = new Point(Cursor.Position.X, Cursor.Position.Y - 20);
-
-
             while (frm.transactionDrawFlag)
             {
 
@@ -125,14 +121,14 @@ namespace petrinetsimulator
         {
             frm.transactionDrawFlag = true;
 
-            Thread thread2 = new Thread(() =>
+            Thread thread = new Thread(() =>
                 {
                     Draw();
                 });
 
-            thread2.IsBackground = true;
+            thread.IsBackground = true;
 
-            thread2.Start();
+            thread.Start();
         }
 
 
